@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+
+using TorteBex.Library;
+
+namespace PrilaNo.Diagnostics.StatMeasure
+{
+    /// <summary>
+    /// Keeps, per name, a list of slice collectors ordered by slice index, where a slice is
+    /// Fraction ticks counted from createTime and the window spans numFraction slices.
+    /// </summary>
+    public class StatMeasurer<T, C> where T : struct where C : ICalculator<T>, new()
+    {
+        public static C calc = new C();
+        public DateTime createTime;
+        public readonly Dictionary<string, List<StatCollector<T, C>>> data = new Dictionary<string, List<StatCollector<T, C>>>();
+        public int numFraction;
+        public TimeSpan period;
+
+        /// <summary>
+        /// With a zero period Fraction is zero, so any later call to GetStatistic or UpdateData
+        /// divides by zero.
+        /// </summary>
+        public StatMeasurer()
+            : this(TimeSpan.Zero, 1)
+        {
+        }
+
+        /// <summary>
+        /// Splits the window into ten slices; period.Ticks / 10 must be nonzero.
+        /// </summary>
+        public StatMeasurer(TimeSpan period)
+            : this(period, 10)
+        {
+        }
+
+        public StatMeasurer(TimeSpan period, int numFraction)
+        {
+            createTime = DateTime.Now;
+
+            this.period = period;
+            this.numFraction = numFraction;
+        }
+
+        private StatResult<T, C> Convertor(StatCollector<T, C> statCollector, string name)
+        {
+            return new StatResult<T, C>
+            {
+                Average = statCollector.Average,
+                Count = statCollector.Count,
+                Max = statCollector.Max,
+                Min = statCollector.Min,
+                Name = name,
+                Period = period,
+                Total = statCollector.Total
+            };
+        }
+
+        /// <summary>
+        /// Keys are copied under the lock so each name is read without holding the dictionary lock
+        /// for the whole pass.
+        /// </summary>
+        public List<StatResult<T, C>> GetAllStatistic()
+        {
+            List<string> keys;
+            List<StatResult<T, C>> allStatistic = new List<StatResult<T, C>>();
+            lock (data)
+            {
+                keys = new List<string>(data.Keys);
+            }
+            foreach (string str in keys)
+            {
+                allStatistic.Add(GetStatistic(str));
+            }
+            return allStatistic;
+        }
+
+        /// <summary>
+        /// An unknown name yields a result built from an empty collector instead of null.
+        /// </summary>
+        private StatResult<T, C> GetStatistic(string name)
+        {
+            List<StatCollector<T, C>> statCollectors;
+            lock (data)
+            {
+                if (!data.ContainsKey(name))
+                {
+                    return Convertor(new StatCollector<T, C>(), name);
+                }
+                statCollectors = data[name];
+            }
+            lock (statCollectors)
+            {
+                StatCollector<T, C> statCollector = new StatCollector<T, C>();
+                TimeSpan span = DateTime.Now - createTime;
+                // Example: a ten-second period with ten slices gives one-second slices, so 25.4
+                // seconds after creation is slice 25 and slices older than 15 are left out.
+                long num = span.Ticks / Fraction;
+                long num2 = num - numFraction;
+                // Walks newest to oldest and stops at the first slice outside the window, relying
+                // on the list staying in ascending slice order.
+                for (int i = statCollectors.Count - 1; i >= 0; i--)
+                {
+                    StatCollector<T, C> other = statCollectors[i];
+                    if (other.RangeCallTime < num2)
+                    {
+                        break;
+                    }
+                    statCollector.Increase(other);
+                }
+                return Convertor(statCollector, name);
+            }
+        }
+
+        public void UpdateData(string name, T newValue, DateTime callTime)
+        {
+            List<StatCollector<T, C>> statCollectors;
+            TimeSpan span = callTime - createTime;
+            long num = span.Ticks / Fraction;
+            lock (data)
+            {
+                if (!data.ContainsKey(name))
+                {
+                    List<StatCollector<T, C>> list = new List<StatCollector<T, C>>();
+                    data[name] = list;
+                    statCollectors = list;
+                }
+                else
+                {
+                    statCollectors = data[name];
+                }
+            }
+            lock (statCollectors)
+            {
+                StatCollector<T, C> item = null;
+                int count = statCollectors.Count;
+                if (count > 0)
+                {
+                    StatCollector<T, C> collector2 = statCollectors[count - 1];
+                    // Only the last collector is checked, so a callTime earlier than the newest
+                    // slice opens a new collector and can break the ascending order.
+                    if (collector2.RangeCallTime == num)
+                    {
+                        item = collector2;
+                    }
+                }
+                if (item == null)
+                {
+                    StatCollector<T, C> collector3 = new StatCollector<T, C>(num);
+                    statCollectors.Add(collector3);
+                    item = collector3;
+                }
+                item.Increase(newValue);
+                // Trims from the front so at most numFraction collectors remain per name.
+                int index = statCollectors.Count - numFraction;
+                if (index > 0)
+                {
+                    statCollectors.RemoveRange(0, index);
+                }
+            }
+        }
+
+        public long Fraction
+        {
+            get { return (period.Ticks / numFraction); }
+        }
+    }
+}
