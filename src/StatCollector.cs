@@ -73,6 +73,16 @@ namespace PrilaNo.Diagnostics
             }
         }
 
+        /// <summary>
+        /// Среднее значение count1 значений со средним average1 и count2 значений со средним average2
+        /// </summary>
+        private static T AddAverage(T average1, T average2, int count1, int count2)
+        {
+            if (count1 + count2 == 0)
+                return calc.Zero;
+            return calc.DivByInt(calc.Add(calc.MultByInt(average1, count1), calc.MultByInt(average2, count2)), count1 + count2);
+        }
+
         #region Поля
         private T average;
         /// <summary>

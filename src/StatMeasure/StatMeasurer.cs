@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using TorteBex.Library;
+using MetaTech.Library;
 
 namespace PrilaNo.Diagnostics.StatMeasure
 {
