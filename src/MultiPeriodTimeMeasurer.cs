@@ -133,11 +133,11 @@ namespace PrilaNo.Diagnostics
         {
             lock (measurers)
             {
-                // Every measurer whose period matches is removed, and numPeriods is then reset
-                // from the list.
-                for (int i = 0; i < measurers.Count; i++)
+                // Every measurer whose period matches is removed, walking backwards so that removing
+                // one does not skip the next, and numPeriods is then reset from the list.
+                for (int i = measurers.Count - 1; i >= 0; i--)
                     if (measurers[i].period == period)
-                        measurers.Remove(measurers[i]);
+                        measurers.RemoveAt(i);
                 //для дальнейшей работы записываем количество периодов, измряемых данным MPTM
                 numPeriods = measurers.Count;
             }
