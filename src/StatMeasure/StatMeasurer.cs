@@ -98,7 +98,7 @@ namespace PrilaNo.Diagnostics.StatMeasure
                 long num = span.Ticks / Fraction;
                 long num2 = num - numFraction;
                 // Walks newest to oldest and stops at the first slice outside the window, relying
-                // on the list staying in ascending slice order.
+                // on UpdateData keeping the list in ascending slice order.
                 for (int i = statCollectors.Count - 1; i >= 0; i--)
                 {
                     StatCollector<T, C> other = statCollectors[i];
@@ -134,11 +134,13 @@ namespace PrilaNo.Diagnostics.StatMeasure
             {
                 StatCollector<T, C> item = null;
                 int count = statCollectors.Count;
+                // Steps back over newer slices, so a callTime earlier than the newest slice finds
+                // its own collector or gets a new one in its place, keeping the ascending order.
+                while (count > 0 && statCollectors[count - 1].RangeCallTime > num)
+                    count--;
                 if (count > 0)
                 {
                     StatCollector<T, C> collector2 = statCollectors[count - 1];
-                    // Only the last collector is checked, so a callTime earlier than the newest
-                    // slice opens a new collector and can break the ascending order.
                     if (collector2.RangeCallTime == num)
                     {
                         item = collector2;
@@ -147,7 +149,7 @@ namespace PrilaNo.Diagnostics.StatMeasure
                 if (item == null)
                 {
                     StatCollector<T, C> collector3 = new StatCollector<T, C>(num);
-                    statCollectors.Add(collector3);
+                    statCollectors.Insert(count, collector3);
                     item = collector3;
                 }
                 item.Increase(newValue);
