@@ -37,15 +37,17 @@ namespace PrilaNo.Diagnostics
             // Any failure while setting up logging is swallowed so the caller's startup continues.
             try
             {
-                // Guarded so repeated calls do not create a second listener. The event
-                // subscription below runs on every call.
+                // Guarded so repeated calls neither create a second listener nor subscribe the
+                // handler again.
                 if (_Listener == null)
+                {
                     _Listener = new EnhancedTraceListener(Logger.Current);
                 
-                // Application.ThreadException receives unhandled exceptions from Windows Forms UI
-                // threads only.
-                Application.ThreadException +=
-                    new System.Threading.ThreadExceptionEventHandler(Application_ThreadException);
+                    // Application.ThreadException receives unhandled exceptions from Windows Forms UI
+                    // threads only.
+                    Application.ThreadException +=
+                        new System.Threading.ThreadExceptionEventHandler(Application_ThreadException);
+                }
 
             }
             catch

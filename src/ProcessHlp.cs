@@ -64,7 +64,7 @@ namespace PrilaNo.Diagnostics
         }
 
         /// <summary>
-        /// Blocks until the program closes its output. A non-zero exit code throws with stdout,
+        /// Blocks until the program closes its output and exits. A non-zero exit code throws with stdout,
         /// stderr and, if present, the log file text.
         /// </summary>
         public static void Exec(string command, string args, string workdir, out string stdout, out string stderr, string logFileName)
@@ -89,6 +89,7 @@ namespace PrilaNo.Diagnostics
                 stdout = process.StandardOutput.ReadToEnd();
                 // Joins before reading errorText, because the value is set by the reader thread.
                 errorReader.Join();
+                process.WaitForExit();
                 stderr = errorText;
                 if (process.ExitCode != 0)
                 {
