@@ -25,8 +25,8 @@ namespace PrilaNo.Diagnostics
         }
 
         /// <summary>
-        /// Cached copy of measurers.Count. The loops read it outside the lock, so it is changed
-        /// together with the list under the measurers lock.
+        /// Cached copy of measurers.Count. It is changed together with the list under the measurers
+        /// lock; the loops read it outside the lock and check the index again under it.
         /// </summary>
         private int numPeriods;
 
@@ -79,6 +79,9 @@ namespace PrilaNo.Diagnostics
                 TimeMeasurer tm;
                 lock (measurers)
                 {
+                    // RemovePeriods may have shrunk the list since numPeriods was read.
+                    if (i >= measurers.Count)
+                        break;
                     tm = measurers[i];
                 }
                 stat.AddRange(tm.GetAllStatistic());
@@ -121,6 +124,7 @@ namespace PrilaNo.Diagnostics
         //выводит статистику на экран (отладка)
         public void OutputStatistic()
         {
+            lock (measurers)
             for (int i = 0; i < numPeriods; i++)
             {
                 Console.WriteLine("Данные за последние {0}", measurers[i].period);
@@ -176,6 +180,9 @@ namespace PrilaNo.Diagnostics
                 TimeMeasurer tm;
                 lock (measurers)
                 {
+                    // RemovePeriods may have shrunk the list since numPeriods was read.
+                    if (i >= measurers.Count)
+                        break;
                     tm = measurers[i];
                 }
                 tm.UpdateData(name, interval, procInterval, callTime);
@@ -252,7 +259,8 @@ namespace PrilaNo.Diagnostics
             get
             {
                 // Returns a copy taken at the time of the call.
-                return measurers.ToArray();
+                lock (measurers)
+                    return measurers.ToArray();
             }
         }
 
@@ -271,7 +279,8 @@ namespace PrilaNo.Diagnostics
             get
             {
                 // Returns a copy taken at the time of the call.
-                return runingMethods.ToArray();
+                lock (runingMethods)
+                    return runingMethods.ToArray();
             }
         }
     }

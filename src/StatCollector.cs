@@ -46,11 +46,9 @@ namespace PrilaNo.Diagnostics
             // Updates max, min, average and count under one lock on this instance.
             lock (this)
             {
-                max = calc.Max(max, newStat.max);
-                // Zero in min means no value has been taken yet, so the first incoming minimum is
-                // taken as is.
-                min = min.Equals(calc.Zero) ? newStat.min : calc.Min(min, newStat.min); // получаем min
-                // т.к. в min может лежать значение 0 - проверяем на него
+                // An empty collector (count 0) takes the first incoming max and min as they are.
+                max = count == 0 ? newStat.max : calc.Max(max, newStat.max);
+                min = count == 0 ? newStat.min : calc.Min(min, newStat.min); // получаем min
                 average = AddAverage(average, newStat.average, count, newStat.count);
                 count += newStat.count;
             }
@@ -64,9 +62,9 @@ namespace PrilaNo.Diagnostics
         {
             lock (this)
             {
-                max = calc.Max(max, newValue);
-                // The same zero rule as in the merge: the first value becomes min directly.
-                min = min.Equals(calc.Zero) ? newValue : calc.Min(min, newValue);
+                // The same rule as in the merge: the first value becomes max and min directly.
+                max = count == 0 ? newValue : calc.Max(max, newValue);
+                min = count == 0 ? newValue : calc.Min(min, newValue);
                 // Called before count++ so it receives the number of values before this one.
                 average = AddAverage(average, newValue, count, 1);
                 count++;

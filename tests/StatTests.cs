@@ -23,6 +23,9 @@ namespace PrilaNo.Diagnostics.Tests
             sm.UpdateData("a", Ms(30), sm.createTime.AddSeconds(14));
             sm.UpdateData("a", Ms(20), sm.createTime.AddSeconds(14.5));
             sm.UpdateData("b", Ms(5), sm.createTime.AddSeconds(16));
+            sm.UpdateData("c", Ms(9), sm.createTime.AddSeconds(13));
+            sm.UpdateData("c", Ms(0), sm.createTime.AddSeconds(15));
+            sm.UpdateData("c", Ms(7), sm.createTime.AddSeconds(15.5));
 
             StatResult<TimeSpan, TimeSpanCalculator> a = sm.GetAllStatistic().Find(r => r.Name == "a");
             Assert.Equal(3, a.Count);
@@ -31,6 +34,12 @@ namespace PrilaNo.Diagnostics.Tests
             Assert.Equal(Ms(30), a.Max);
             Assert.Equal(Ms(60), a.Total);
             Assert.Equal(1, sm.GetAllStatistic().Find(r => r.Name == "b").Count);
+            Assert.Equal(TimeSpan.Zero, sm.GetAllStatistic().Find(r => r.Name == "c").Min);
+
+            // The default constructor gives a zero window, which holds no call but does not fail.
+            StatMeasurer<TimeSpan, TimeSpanCalculator> zero = new StatMeasurer<TimeSpan, TimeSpanCalculator>();
+            zero.UpdateData("a", Ms(1), zero.createTime.AddSeconds(-1));
+            Assert.Equal(0, Assert.Single(zero.GetAllStatistic()).Count);
         }
 
         [Fact]

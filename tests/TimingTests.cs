@@ -104,6 +104,22 @@ namespace PrilaNo.Diagnostics.Tests
 
             Assert.Equal(1, m.NumPeriods);
             Assert.Equal(TimeSpan.FromSeconds(5), Assert.Single(m.GetAllStatistic()).Time.Period);
+
+            // Calls finishing and statistics read while another thread adds and removes a window.
+            Thread changer = new Thread(() =>
+            {
+                for (int i = 0; i < 20000; i++)
+                {
+                    m.AddPeriods(minute);
+                    m.RemovePeriods(minute);
+                }
+            });
+            changer.Start();
+            while (changer.IsAlive)
+            {
+                m.UpdateData("call", Ms10, Ms10, DateTime.Now);
+                m.GetAllStatistic();
+            }
         }
 
         [Fact]

@@ -18,8 +18,7 @@ namespace PrilaNo.Diagnostics.StatMeasure
         public TimeSpan period;
 
         /// <summary>
-        /// With a zero period Fraction is zero, so any later call to GetStatistic or UpdateData
-        /// divides by zero.
+        /// A zero period: Fraction is one tick, so the window spans only the last two ticks.
         /// </summary>
         public StatMeasurer()
             : this(TimeSpan.Zero, 1)
@@ -27,7 +26,7 @@ namespace PrilaNo.Diagnostics.StatMeasure
         }
 
         /// <summary>
-        /// Splits the window into ten slices; period.Ticks / 10 must be nonzero.
+        /// Splits the window into ten slices.
         /// </summary>
         public StatMeasurer(TimeSpan period)
             : this(period, 10)
@@ -164,7 +163,8 @@ namespace PrilaNo.Diagnostics.StatMeasure
 
         public long Fraction
         {
-            get { return (period.Ticks / numFraction); }
+            // At least one tick, so a period shorter than numFraction ticks does not divide by zero.
+            get { return Math.Max(1, period.Ticks / numFraction); }
         }
     }
 }
