@@ -67,9 +67,9 @@ namespace PrilaNo.Diagnostics.StatMeasure
             {
                 keys = new List<string>(data.Keys);
             }
-            foreach (string str in keys)
+            foreach (string name in keys)
             {
-                allStatistic.Add(GetStatistic(str));
+                allStatistic.Add(GetStatistic(name));
             }
             return allStatistic;
         }
@@ -94,14 +94,14 @@ namespace PrilaNo.Diagnostics.StatMeasure
                 TimeSpan span = DateTime.Now - createTime;
                 // Example: a ten-second period with ten slices gives one-second slices, so 25.4
                 // seconds after creation is slice 25 and slices older than 15 are left out.
-                long num = span.Ticks / Fraction;
-                long num2 = num - numFraction;
+                long slice = span.Ticks / Fraction;
+                long oldestSlice = slice - numFraction;
                 // Walks newest to oldest and stops at the first slice outside the window, relying
                 // on UpdateData keeping the list in ascending slice order.
                 for (int i = statCollectors.Count - 1; i >= 0; i--)
                 {
                     StatCollector<T, C> other = statCollectors[i];
-                    if (other.RangeCallTime < num2)
+                    if (other.RangeCallTime < oldestSlice)
                     {
                         break;
                     }
@@ -115,14 +115,13 @@ namespace PrilaNo.Diagnostics.StatMeasure
         {
             List<StatCollector<T, C>> statCollectors;
             TimeSpan span = callTime - createTime;
-            long num = span.Ticks / Fraction;
+            long slice = span.Ticks / Fraction;
             lock (data)
             {
                 if (!data.ContainsKey(name))
                 {
-                    List<StatCollector<T, C>> list = new List<StatCollector<T, C>>();
-                    data[name] = list;
-                    statCollectors = list;
+                    statCollectors = new List<StatCollector<T, C>>();
+                    data[name] = statCollectors;
                 }
                 else
                 {
@@ -131,32 +130,31 @@ namespace PrilaNo.Diagnostics.StatMeasure
             }
             lock (statCollectors)
             {
-                StatCollector<T, C> item = null;
+                StatCollector<T, C> collector = null;
                 int count = statCollectors.Count;
                 // Steps back over newer slices, so a callTime earlier than the newest slice finds
                 // its own collector or gets a new one in its place, keeping the ascending order.
-                while (count > 0 && statCollectors[count - 1].RangeCallTime > num)
+                while (count > 0 && statCollectors[count - 1].RangeCallTime > slice)
                     count--;
                 if (count > 0)
                 {
-                    StatCollector<T, C> collector2 = statCollectors[count - 1];
-                    if (collector2.RangeCallTime == num)
+                    StatCollector<T, C> last = statCollectors[count - 1];
+                    if (last.RangeCallTime == slice)
                     {
-                        item = collector2;
+                        collector = last;
                     }
                 }
-                if (item == null)
+                if (collector == null)
                 {
-                    StatCollector<T, C> collector3 = new StatCollector<T, C>(num);
-                    statCollectors.Insert(count, collector3);
-                    item = collector3;
+                    collector = new StatCollector<T, C>(slice);
+                    statCollectors.Insert(count, collector);
                 }
-                item.Increase(newValue);
+                collector.Increase(newValue);
                 // Trims from the front so at most numFraction collectors remain per name.
-                int index = statCollectors.Count - numFraction;
-                if (index > 0)
+                int surplus = statCollectors.Count - numFraction;
+                if (surplus > 0)
                 {
-                    statCollectors.RemoveRange(0, index);
+                    statCollectors.RemoveRange(0, surplus);
                 }
             }
         }
