@@ -17,11 +17,11 @@ namespace PrilaNo.Diagnostics
         /// </summary>
         static MultiPeriodTimeMeasurer()
         {
-            TimeSpan[] ss = new TimeSpan[] 
+            TimeSpan[] periods = new TimeSpan[] 
             {
                 TimeSpan.FromSeconds(5), TimeSpan.FromMinutes(5), TimeSpan.FromHours(1), TimeSpan.FromDays(1), TimeSpan.FromDays(365) 
             };
-            Default = new MultiPeriodTimeMeasurer( ss );
+            Default = new MultiPeriodTimeMeasurer( periods );
         }
 
         /// <summary>

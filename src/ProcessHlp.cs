@@ -129,13 +129,13 @@ namespace PrilaNo.Diagnostics
         {
             ProcessStartInfo startInfo = new ProcessStartInfo(command);
             // Code page 866 decodes both output streams.
-            Encoding ie = Encoding.GetEncoding(866);
+            Encoding encoding = Encoding.GetEncoding(866);
             startInfo.Arguments = commandline;
             startInfo.WorkingDirectory = workdir;
             startInfo.RedirectStandardError = true; // Перенаправляем ошибки в поток
-            startInfo.StandardErrorEncoding = ie; // Кодировка для ошибок
+            startInfo.StandardErrorEncoding = encoding; // Кодировка для ошибок
             startInfo.RedirectStandardOutput = true; // Перенаправляем вывод в поток
-            startInfo.StandardOutputEncoding = ie; // Для канала вывода - ie
+            startInfo.StandardOutputEncoding = encoding; // Кодировка для вывода
             // Redirecting the streams requires UseShellExecute to be false.
             startInfo.UseShellExecute = false; // Не использовать ShellExecute (нужно для перенаправления потоков)
             startInfo.CreateNoWindow = true; // Если true - то консоль не создается

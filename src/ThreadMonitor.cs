@@ -62,8 +62,8 @@ namespace PrilaNo.Diagnostics
                 // even though it was registered.
                 foreach (int thId in new List<int>(threads.Keys))
                 {
-                    Thread td = threads[thId];
-                    if (td.IsAlive == false)
+                    Thread thread = threads[thId];
+                    if (thread.IsAlive == false)
                     {
                         threads.Remove(thId);
                     }
