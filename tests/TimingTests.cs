@@ -6,6 +6,12 @@ using System.Threading;
 using PrilaNo.Diagnostics.StatMeasure;
 using Xunit;
 
+#if NETFRAMEWORK
+// Mono can hand a thread the library before its dll.config (the kernel32 dllmap) is read when two
+// test classes load it at once; the classes then run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+#endif
+
 namespace PrilaNo.Diagnostics.Tests
 {
     public class TimingTests
